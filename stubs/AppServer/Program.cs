@@ -28,8 +28,7 @@ namespace AppServer
 
         static void Main(String[] args)
         {
-            Abrir(args[0]);
-            Console.WriteLine("Listening at net.tcp://localhost:" + args[0] + "/IKNmMLSECWCF");
+            Console.WriteLine("Listening at " + Abrir(args[0]).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
