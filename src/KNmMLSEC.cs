@@ -1,7 +1,5 @@
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
-using System.Net.NetworkInformation;
 using KNmMLSECBD.ServiceReference;
 using KactusDiscovery;
 using System.Runtime.InteropServices;
