@@ -66,7 +66,7 @@ namespace KNmMLSECBD
                 // prefixed.
                 throw  new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 Object val;
@@ -77,7 +77,7 @@ namespace KNmMLSECBD
                 }
                 return val;
             }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object val;
@@ -135,14 +135,14 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrEnv, ref OwnerData);
                 Params = "";
                 return ret;
             }
-            catch (TimeoutException Er)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrEnv, ref OwnerData);
@@ -181,7 +181,7 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, arrEnv);
@@ -212,7 +212,7 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -237,7 +237,7 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -262,7 +262,7 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -593,7 +593,7 @@ namespace KNmMLSECBD
             {
                 throw new System.Runtime.InteropServices.COMException(Er.Message);
             }
-            catch (CommunicationException Er)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 Object[] arrEnv = (Object[])pDataIN;
@@ -604,7 +604,7 @@ namespace KNmMLSECBD
                 pDataOUT = (Object)arrEnv2;
                 return intpos;
             }
-            catch (TimeoutException Tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object[] arrEnv = (Object[])pDataIN;
