@@ -113,7 +113,7 @@ namespace KNmMLSECBD
             {
                 Params = "";
             }
-            if ((Params is Object[]) == true && !(Params is DBNull))
+            if (Params is Object[])
             {
                 arrEnv = (Object[])Params;
             }
@@ -320,7 +320,7 @@ namespace KNmMLSECBD
                 Object[] arrEnv2;
 
                 ret = com.ProgramLogin(arrEnv, out arrEnv2, out p_txtError);
-                p_data_out = (Object)arrEnv2;
+                p_data_out = arrEnv2;
                 return ret;
             }
             catch (FaultException Er)
@@ -417,7 +417,7 @@ namespace KNmMLSECBD
                 int pintpos;
                 Object[] pDataOUT2;
                 pintpos = com.Generic(arrEnv, out pDataOUT2);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return pintpos;
             }
             catch (FaultException Er)
@@ -501,7 +501,7 @@ namespace KNmMLSECBD
                 Object[] arrEnv = (Object[])pArrPrograma;
                 Object[] arrEnv2;
                 com.BuscarPathProgramaArreglo(arrEnv, pStParams, pStTipUsua, pStCodUsua, out arrEnv2);
-                pDataOUT = (Object)arrEnv2;
+                pDataOUT = arrEnv2;
             }
             catch (FaultException Er)
             {
@@ -526,9 +526,7 @@ namespace KNmMLSECBD
             try
             {
                 Object[] arrEnv = (Object[])pDataIN;
-                int ret;
-                ret = com.GenerarRMT(arrEnv);
-                return ret;
+                return com.GenerarRMT(arrEnv);
             }
             catch (FaultException Er)
             {
@@ -586,7 +584,7 @@ namespace KNmMLSECBD
                 int intpos;
 
                 intpos = com.EjecutarSQL(arrEnv, out arrEnv2, out pStError);
-                pDataOUT = (Object)arrEnv2;
+                pDataOUT = arrEnv2;
                 return intpos;
             }
             catch (FaultException Er)
@@ -601,7 +599,7 @@ namespace KNmMLSECBD
                 int intpos;
 
                 intpos = com.EjecutarSQL(arrEnv, out arrEnv2, out pStError);
-                pDataOUT = (Object)arrEnv2;
+                pDataOUT = arrEnv2;
                 return intpos;
             }
             catch (TimeoutException)
@@ -612,7 +610,7 @@ namespace KNmMLSECBD
                 int intpos;
 
                 intpos = com.EjecutarSQL(arrEnv, out arrEnv2, out pStError);
-                pDataOUT = (Object)arrEnv2;
+                pDataOUT = arrEnv2;
                 return intpos;
             }
             catch (Exception Ex)
