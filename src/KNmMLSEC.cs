@@ -29,8 +29,8 @@ namespace KNmMLSECBD
         /// Endpoint arguments kept so InicializaServer can rebuild the channel with the values from
         /// the last Set_Appserver call.
         /// </summary>
-        String g_valueA;
-        String g_valueB;
+        String g_Servidor;
+        String g_Puerto;
         /// <summary>
         /// Shown in place of the transport text when a call gives up after a timeout or
         /// communication failure.
@@ -353,7 +353,7 @@ namespace KNmMLSECBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             // Depends on ProgramLogin having run before; otherwise g_data_in is null and the cast
             // inside ProgramLogin fails.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -364,8 +364,8 @@ namespace KNmMLSECBD
 
         public void Set_Appserver(String valueA, String valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = valueA;
+            g_Puerto = valueB;
             
             // Replaces the channel without closing the previous one.
             com = new ServiceWrapper<IKNmMLSECWCF>(valueA, valueB).Channel;
