@@ -43,8 +43,9 @@ namespace KNmMLSECBD
 
 
         /// <summary>
-        /// On a communication failure or timeout the channel is rebuilt, the user logged in again
-        /// and the call retried once; a failure in the retry is not caught here.
+        /// On a communication failure the channel is rebuilt, the user logged in again and the call
+        /// retried once; a failure in the retry is not caught here. A timeout is only reported, as
+        /// the delta may already have been applied.
         /// </summary>
         public Object AS_ApplyUpdates(String ProviderName, object Delta, Int32 MaxErrors, out Int32 ErrorCount, ref object OwnerData)
         {
@@ -77,16 +78,9 @@ namespace KNmMLSECBD
                 }
                 return val;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
-                InicializaServer();
-                Object val;
-                val = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (val == null)
-                {
-                    val = DBNull.Value;
-                }
-                return val;
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
             }
             catch (Exception Ex)
             {
@@ -572,8 +566,8 @@ namespace KNmMLSECBD
         }
 
         /// <summary>
-        /// A communication failure or timeout reconnects, logs in again and repeats the statement
-        /// once, so a statement that reached the server before the failure may run twice.
+        /// A communication failure reconnects, logs in again and repeats the statement once; a
+        /// timeout is only reported, as the statement may already have run.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -602,16 +596,9 @@ namespace KNmMLSECBD
                 pDataOUT = arrEnv2;
                 return intpos;
             }
-            catch (TimeoutException)
+            catch (TimeoutException Tex)
             {
-                InicializaServer();
-                Object[] arrEnv = (Object[])pDataIN;
-                Object[] arrEnv2;
-                int intpos;
-
-                intpos = com.EjecutarSQL(arrEnv, out arrEnv2, out pStError);
-                pDataOUT = arrEnv2;
-                return intpos;
+                throw new System.Runtime.InteropServices.COMException(Tex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {

@@ -126,13 +126,38 @@ namespace KNmMLSECBD.Tests
             Assert.EndsWith("por favor ingrese nuevamente", error.Message);
         }
 
+        /// <summary>
+        /// Under Mono the first call over a connection whose host has closed ends in a TimeoutException,
+        /// which AS_GetRecords retries.
+        /// </summary>
         [Fact]
-        public void EjecutarSQLReconectaYEntraDeNuevo()
+        public void AS_GetRecordsReconectaYEntraDeNuevo()
         {
+            Object ownerData = "";
+            Object parametros = "";
+            int errores;
+            int registros;
+            cliente.AS_ApplyUpdates("rec" + puerto, new byte[] { 4 }, 0, out errores, ref ownerData);
             host.Close();
             host = ServidorAplicacion.Abrir(puerto);
+            Assert.Equal(new byte[] { 4 }, cliente.AS_GetRecords("rec" + puerto, -1, out registros, 0, "", ref parametros, ref ownerData));
             Assert.Equal(0, cliente.EjecutarSQL(new Object[] { "SELECT 2" }, out datosSalida, out txtError));
             Assert.Equal(new Object[] { "SELECT 2", "ana", null }, (Object[])datosSalida);
+        }
+
+        [Fact]
+        public void TrasUnTimeoutNiLaSentenciaNiElDeltaSeEnvianOtraVez()
+        {
+            KNmMLSEC otro = new KNmMLSEC();
+            otro.Set_Appserver("localhost", puerto);
+            otro.ProgramLogin(new Object[] { "luis", "clave" }, out datosSalida, out txtError);
+            host.Close();
+            host = ServidorAplicacion.Abrir(puerto);
+            COMException error = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new Object[] { "INSERT 1" }, out datosSalida, out txtError));
+            Assert.EndsWith("por favor ingrese nuevamente", error.Message);
+            Object ownerData = "";
+            int errores;
+            Assert.Throws<COMException>(() => otro.AS_ApplyUpdates("prov", new byte[] { 1 }, 0, out errores, ref ownerData));
         }
 
         [Fact]
