@@ -361,8 +361,13 @@ namespace KNmMLSECBD
             g_Servidor = valueA;
             g_Puerto = valueB;
             
-            // Replaces the channel without closing the previous one.
+            // Aborts the previous channel once its replacement exists.
+            IKNmMLSECWCF anterior = com;
             com = new ServiceWrapper<IKNmMLSECWCF>(valueA, valueB).Channel;
+            if (anterior != null)
+            {
+                ((IClientChannel)anterior).Abort();
+            }
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
